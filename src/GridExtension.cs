@@ -65,9 +65,9 @@ namespace Dynamic
                             ordersString = fieldSort;
                         }
                         else {
-                            // The column name is used as a regex pattern and matches anywhere,
-                            // including inside longer names.
-                            Regex r1 = new Regex(match.Groups[1].Value);
+                            // The column name is matched only as a whole word, so it is not
+                            // replaced inside longer names.
+                            Regex r1 = new Regex(@"\b" + match.Groups[1].Value + @"\b");
                             ordersString = r1.Replace(ordersString, fieldSet[match.Groups[1].Value].Sort);
                         }
                     }

@@ -25,6 +25,12 @@ namespace GridExtension.Tests
         }
 
         [Fact]
+        public void SetOrderByFields_MapsWholeNamesOnly()
+        {
+            Assert.Equal("p.Name ASC, p.LastName DESC", QueryUtilities.SetOrderByFields("Name ASC, LastName DESC", Fields()));
+        }
+
+        [Fact]
         public void SetOrderByFields_SortWithCommasReplacesWholeText()
         {
             Assert.Equal("p.BirthYear ASC, p.BirthMonth ASC", QueryUtilities.SetOrderByFields("Age ASC", Fields()));
