@@ -123,9 +123,9 @@ namespace Dynamic
                 {
                     PropertyInfo queryPropInfo = queryProperties[i];
 
-                    var visableName = visibleColumns.ElementAt(i);
+                    var visibleName = visibleColumns.ElementAt(i);
 
-                    string mappedFieldName = mappings[visableName];
+                    string mappedFieldName = mappings[visibleName];
                     // Throws if a mapped name has no matching property on PatientSearchResults, or
                     // if the column has no entry in mappings.
                     PropertyInfo returnPropInfo = returnProperties.Where(x => x.Name == mappedFieldName).First();
